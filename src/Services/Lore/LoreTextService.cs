@@ -1,0 +1,33 @@
+namespace HexRunicArts.Services.Lore
+{
+    internal static class LoreTextService
+    {
+        internal static string SplinteringIntroduction =>
+            Localization.instance.Localize(
+                "$hexrunicarts_lore_splintering_introduction");
+
+        internal static string SplinteringUnlocked =>
+            string.Format(Localization.instance.Localize(
+                "$hexrunicarts_lore_splintering_unlocked"), Plugin.SplinterHotkey.Value);
+    
+        internal static string SplinteringAlreadyUnlocked =>
+            string.Format(Localization.instance.Localize(
+                "$hexrunicarts_lore_splintering_already_unlocked"), Plugin.SplinterHotkey.Value);
+
+        internal static string GetSplinteringCollectionText(Player player)
+        {
+            var progress = LoreObjectiveService.GetSplinteringMaterialProgress(player);
+
+            var heart = progress["$item_hexrunicarts_eikthyrheart"];
+
+            string itemName = Localization.instance.Localize("$item_hexrunicarts_eikthyrheart");
+
+            return string.Format(
+                Localization.instance.Localize(
+                    "$hexrunicarts_lore_splintering_collection"),
+                itemName,
+                heart.current,
+                heart.required);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace HexRunicArts.Core.Constants
+{
+    internal static class DamageIdentifiers
+    {
+        internal const short SplinteringDamageID = 12345;
+    }
+}

@@ -1,0 +1,9 @@
+namespace HexRunicArts.Models
+{
+    internal enum SplinteringProgressModel
+    {
+        NotStarted,
+        CollectingMaterials,
+        Unlocked
+    }
+}
