@@ -12,5 +12,13 @@ namespace HexRunicArts.Patches
         {
             StartTempleService.FindStartTemple();
         }
+
+        [HarmonyPatch(typeof(ZoneSystem), nameof(ZoneSystem.OnDestroy))]
+        [HarmonyPostfix]
+        private static void OnDestroyPostfix()
+        {
+            StartTempleService.Reset();
+            HeightmapLifecyclePatch.Reset();
+        }
     }
 }

@@ -46,6 +46,8 @@ namespace HexRunicArts.Services.Lore
             {
                 return;
             }
+
+            player.m_customData.Remove(SplinteringProgressKey);
         }
     }
 }

@@ -70,7 +70,7 @@ namespace HexRunicArts.Core.GUI
 
                     _objectiveText.text =
                         $"{retrieveText}\n" +
-                        $"{string.Format(progressFormat, heartProgress.Found, heartProgress.Required)}\n" +
+                        $"{string.Format(progressFormat, heartProgress.current, heartProgress.required)}\n" +
                         $"{returnText}";
 
                     _panel.SetActive(true);
@@ -205,7 +205,7 @@ namespace HexRunicArts.Core.GUI
                 _collapsed ? CollapsedHeight : ExpandedHeight);
 
             _objectiveText.gameObject.SetActive(!_collapsed);
-            _collapseButton.GetComponentInChildren<Text>().text = _collapsed ? "+" : "-";
+            _collapseButton.GetComponentInChildren<Text>(true).text = _collapsed ? "+" : "-";
         }
     }
 }
