@@ -150,12 +150,12 @@ namespace HexRunicArts.Example
             return body.AddComponent<Destructible>();
         }
 
-        /// <summary>The player presses the splinter hotkey (LeftShift + F) and the game asks for the input.</summary>
-        public static bool PressSplinterHotkey()
+        /// <summary>The splinter hotkey (LeftShift + F) is pressed and the game asks a player, the local one by default, for the input.</summary>
+        public static bool PressSplinterHotkey(Player player = null)
         {
             Input.Held.Add(KeyCode.LeftShift);
             Input.Pressed.Add(KeyCode.F);
-            bool taken = Player.m_localPlayer.TakeInput();
+            bool taken = (player ?? Player.m_localPlayer).TakeInput();
             Input.Held.Clear();
             Input.Pressed.Clear();
             return taken;

@@ -40,6 +40,8 @@ namespace HexRunicArts.Tests
             Assert.Null(Splinter());
             Assert.Equal(new[] { far }, InWorld<TreeLog>());
             Assert.Equal(12, InWorld<ItemDrop>().Count(drop => drop.m_itemData.m_shared.m_name == "$item_wood"));
+            Assert.Equal(new[] { -1f, 0f, 1f }, InWorld<ItemDrop>().Where(drop => drop.transform.position.x == 3f)
+                .Select(drop => drop.transform.position.z).Distinct().OrderBy(z => z));
             Assert.Equal(1f, _player.m_skills.m_raised[Skills.SkillType.WoodCutting]);
             Aoe lightning = Assert.Single(InWorld<Aoe>());
             Assert.False(lightning.enabled);
@@ -71,7 +73,8 @@ namespace HexRunicArts.Tests
             Assert.Null(Splinter());
             Player.s_inputBlocked = false;
             Player.m_localPlayer = new GameObject("Other").AddComponent<Player>();
-            Assert.Null(Splinter());
+            StandInWorld.PressSplinterHotkey(_player);
+            Assert.Empty(_player.m_messages);
             Assert.Single(InWorld<TreeLog>());
         }
 
