@@ -111,11 +111,7 @@ namespace Jotunn.Managers
             int fontSize, Color color, bool outline, Color outlineColor, float width, float height, bool addContentSizeFitter)
         {
             GameObject textObject = Create("Text", parent, width, height);
-            Text component = textObject.AddComponent<Text>();
-            component.text = text;
-            component.font = font;
-            component.fontSize = fontSize;
-            component.color = color;
+            textObject.AddComponent<Text>().text = text;
             return textObject;
         }
 

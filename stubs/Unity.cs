@@ -388,9 +388,6 @@ namespace UnityEngine.UI
     public class Text : MonoBehaviour
     {
         public string text;
-        public Font font;
-        public int fontSize;
-        public Color color;
         public TextAnchor alignment;
     }
 

@@ -67,7 +67,7 @@ public class Skills
 
 public class MessageHud
 {
-    public enum MessageType { TopLeft, Center }
+    public enum MessageType { Center }
 }
 
 public class HitData
@@ -332,7 +332,7 @@ public class RuneStone : MonoBehaviour
 
 public class TextViewer
 {
-    public enum Style { Rune, Intro }
+    public enum Style { Rune }
 
     public static TextViewer instance;
     public string m_topic;

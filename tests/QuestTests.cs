@@ -16,6 +16,13 @@ namespace HexRunicArts.Tests
     {
         private const string Tag = "HexRunicArts_RuneStoneId";
 
+        private (RuneStone, Player) StartAtTheRuneStone()
+        {
+            World = new StandInWorld(Temple);
+            World.GenerateHeightmap(Site);
+            return (World.LoadRuneStone(Site), World.SpawnPlayer(Site, newCharacter: false));
+        }
+
         [Fact]
         public void EikthyrHoldsTheHeartOnceAfterEachAwake()
         {
@@ -93,10 +100,7 @@ namespace HexRunicArts.Tests
         [Fact]
         public void RuneStoneQuestTakesTheHeartAndUnlocksSplintering()
         {
-            World = new StandInWorld(Temple);
-            World.GenerateHeightmap(Site);
-            RuneStone stone = World.LoadRuneStone(Site);
-            Player player = World.SpawnPlayer(Site, newCharacter: false);
+            (RuneStone stone, Player player) = StartAtTheRuneStone();
             string Read()
             {
                 Assert.False(stone.Interact(player, false));
@@ -117,10 +121,7 @@ namespace HexRunicArts.Tests
         [Fact]
         public void HoldingOrAnotherPlayerDoesNothingAndOtherRuneStonesKeepTheGamesText()
         {
-            World = new StandInWorld(Temple);
-            World.GenerateHeightmap(Site);
-            RuneStone stone = World.LoadRuneStone(Site);
-            Player player = World.SpawnPlayer(Site, newCharacter: false);
+            (RuneStone stone, Player player) = StartAtTheRuneStone();
             Player other = new GameObject("Other").AddComponent<Player>();
 
             Assert.False(stone.Interact(player, true));
