@@ -84,6 +84,17 @@ public class HitData
     public Character m_attacker;
 
     public void SetAttacker(Character attacker) => m_attacker = attacker;
+
+    /// <summary>A hit whose tool meets the tier wears the health down by its chop; true once it is gone.</summary>
+    internal bool Breaks(ref float health, int minToolTier)
+    {
+        if (m_toolTier < minToolTier)
+        {
+            return false;
+        }
+        health -= m_damage.m_chop;
+        return health <= 0f;
+    }
 }
 
 public class Character : MonoBehaviour
@@ -266,12 +277,7 @@ public class TreeLog : MonoBehaviour
 
     public void Damage(HitData hit)
     {
-        if (hit.m_toolTier < m_minToolTier)
-        {
-            return;
-        }
-        m_health -= hit.m_damage.m_chop;
-        if (m_health <= 0f)
+        if (hit.Breaks(ref m_health, m_minToolTier))
         {
             Destroy(hit, false);
         }
@@ -300,12 +306,7 @@ public class Destructible : MonoBehaviour
 
     public void Damage(HitData hit)
     {
-        if (hit.m_toolTier < m_minToolTier)
-        {
-            return;
-        }
-        m_health -= hit.m_damage.m_chop;
-        if (m_health <= 0f)
+        if (hit.Breaks(ref m_health, m_minToolTier))
         {
             ZNetScene.instance.Destroy(gameObject);
         }
