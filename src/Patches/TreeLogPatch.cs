@@ -1,4 +1,5 @@
 using HarmonyLib;
+using HexRunicArts.Core.Constants;
 using HexRunicArts.Core.Services;
 using UnityEngine;
 
@@ -7,7 +8,7 @@ namespace HexRunicArts.Patches
     [HarmonyPatch(typeof(TreeLog), nameof(TreeLog.Destroy))]
     internal static class TreeLogPatch
     {
-        private const float SkillExperiencePerLog = 0.5f;
+        internal const float SkillExperiencePerLog = 0.5f;
 
         [HarmonyPrefix]
         private static bool DestroyPrefix(
@@ -15,7 +16,7 @@ namespace HexRunicArts.Patches
             HitData hitData,
             bool cheatedTool)
         {
-            if (hitData == null || hitData.m_variant != 12345)
+            if (hitData == null || hitData.m_variant != DamageIdentifiers.SplinteringDamageID)
             {
                 return true;
             }

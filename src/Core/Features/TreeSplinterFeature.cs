@@ -1,6 +1,7 @@
 using HarmonyLib;
 using HexRunicArts.Core.Constants;
 using HexRunicArts.Core.Services;
+using HexRunicArts.Patches;
 using System.Reflection;
 using UnityEngine;
 
@@ -63,7 +64,7 @@ namespace HexRunicArts.Core.Features
 
                     hit.SetAttacker(player);
                     log.Damage(hit);
-                    player.RaiseSkill(Skills.SkillType.WoodCutting, 0.5f);
+                    player.RaiseSkill(Skills.SkillType.WoodCutting, TreeLogPatch.SkillExperiencePerLog);
                     hitLogs++;
                     break;
                 }

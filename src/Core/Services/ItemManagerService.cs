@@ -1,4 +1,5 @@
 using HexRunicArts.Assets;
+using HexRunicArts.Core.Constants;
 using Jotunn.Configs;
 using Jotunn.Entities;
 using Jotunn.Managers;
@@ -20,8 +21,8 @@ namespace HexRunicArts.Core.Services
                 true,
                 new ItemConfig
                 {
-                    Name = "$item_hexrunicarts_eikthyrheart",
-                    Description = "$item_hexrunicarts_eikthyrheart_desc"
+                    Name = ItemIdentifiers.EikthyrHeart,
+                    Description = ItemIdentifiers.EikthyrHeartDescription
                 }
             );
             

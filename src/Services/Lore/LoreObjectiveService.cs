@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using HexRunicArts.Core.Constants;
 
 namespace HexRunicArts.Services.Lore
 {
@@ -6,7 +7,7 @@ namespace HexRunicArts.Services.Lore
     {
         private static readonly Dictionary<string, int> SplinteringMaterials = new()
         {
-            { "$item_hexrunicarts_eikthyrheart", 1 }
+            { ItemIdentifiers.EikthyrHeart, 1 }
         };
 
         internal static bool HasRequiredMaterials(Player player)

@@ -1,3 +1,5 @@
+using HexRunicArts.Core.Constants;
+
 namespace HexRunicArts.Services.Lore
 {
     internal static class LoreTextService
@@ -18,9 +20,9 @@ namespace HexRunicArts.Services.Lore
         {
             var progress = LoreObjectiveService.GetSplinteringMaterialProgress(player);
 
-            var heart = progress["$item_hexrunicarts_eikthyrheart"];
+            var heart = progress[ItemIdentifiers.EikthyrHeart];
 
-            string itemName = Localization.instance.Localize("$item_hexrunicarts_eikthyrheart");
+            string itemName = Localization.instance.Localize(ItemIdentifiers.EikthyrHeart);
 
             return string.Format(
                 Localization.instance.Localize(
