@@ -49,9 +49,7 @@ namespace HexRunicArts.Patches
                 return;
             }
 
-            bool spawned = RuneStoneSpawnService.TrySpawn(validPosition);
-
-            if (spawned)
+            if (RuneStoneSpawnService.TrySpawn(validPosition))
             {
                 _placementValidated = true;
             }

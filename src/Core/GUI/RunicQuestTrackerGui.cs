@@ -157,7 +157,7 @@ namespace HexRunicArts.Core.GUI
             button.onClick.AddListener(ToggleCollapsed);
             _collapseButton = button;
 
-            var objectiveComp = GUIManager.Instance.CreateText(
+            var objective = GUIManager.Instance.CreateText(
                 Localization.instance.Localize("$hexrunicarts_quest_not_started"),
                 _panel.transform,
                 new Vector2(0.5f, 0.5f),
@@ -172,9 +172,9 @@ namespace HexRunicArts.Core.GUI
                 85f,
                 false);
 
-            objectiveComp.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
+            objective.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
 
-            _objectiveText = objectiveComp.GetComponent<Text>();
+            _objectiveText = objective.GetComponent<Text>();
 
             _panel.SetActive(false);
             

@@ -12,7 +12,7 @@ namespace HexRunicArts.Core.Services
         private static readonly FieldInfo NamedPrefabsField =
             AccessTools.Field(typeof(ZNetScene), "m_namedPrefabs");
     
-        internal static void Init(ZNetScene __instance)
+        internal static void Init(ZNetScene zNetScene)
         {
             StumpPrefabHashKeys.Clear();
 
@@ -21,7 +21,7 @@ namespace HexRunicArts.Core.Services
                 return;
             }
 
-            if (NamedPrefabsField.GetValue(__instance) is not Dictionary<int, GameObject> namedPrefabs)
+            if (NamedPrefabsField.GetValue(zNetScene) is not Dictionary<int, GameObject> namedPrefabs)
             {
                 return;
             }
